@@ -1,6 +1,6 @@
-// The start: does the host's part for src/ on the stand-in engine in stubs/.
+// The start: does the host's part for src/ on the stand-in engine in stubs/. It builds the main
+// menu scene and the menu prefabs, runs frames at about 60 a second and reads one command a line.
 using System;
-using UnityEngine;
 
 namespace Galnefen.Example
 {
@@ -8,20 +8,13 @@ namespace Galnefen.Example
     {
         public static int Main(string[] args)
         {
-            Engine.Reset();
-            Screen.width = 1920;
-            Screen.height = 1080;
+            Host.realTime = true;
+            Scenes.Boot();
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0) continue;
-                if (words[0] == "quit") break;
-                if (words[0] == "wait")
-                {
-                    int frames = (int)(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) * 60f);
-                    for (int i = 0; i < frames; i++) Engine.Frame(1f / 60f);
-                }
+                Console.WriteLine("> " + line);
+                if (!Host.Execute(line)) break;
             }
             return 0;
         }

@@ -74,6 +74,7 @@ namespace UnityEngine
         public static void Reset()
         {
             SynchronizationContext.SetSynchronizationContext(context);
+            foreach (GameObject go in live.Where(g => g.transform.parent == null).ToArray()) Guard(() => DestroyGameObject(go));
             foreach (GameObject go in live.ToArray()) go.destroyed = true;
             live.Clear(); behaviours.Clear(); coroutines.Clear(); scenes.Clear();
             pendingScene = null; activeScene = null;

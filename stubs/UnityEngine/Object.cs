@@ -63,6 +63,11 @@ namespace UnityEngine
             GameObject go = target is Component c ? c.gameObject : target as GameObject;
             if (go != null) go.transform.root.gameObject.persistent = true;
         }
+
+        /// <summary>The enabled components of type T on active objects of the running scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Component =>
+            Engine.liveObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>())
+                .Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).ToArray();
     }
 
     public class GameObject : Object
