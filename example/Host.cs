@@ -126,6 +126,15 @@ namespace Galnefen.Example
                 Console.WriteLine($"[Slide] from {slide.startPos} to {slide.curPos}");
         }
 
+        /// <summary>Whether no view above the object is closed or not yet opened.</summary>
+        static bool Visible(Component part)
+        {
+            for (Transform at = part.transform; at != null; at = at.parent)
+                if (at.GetComponent<OpenCloseView>() is OpenCloseView view && (view.isClosed || view.viewState == OpenCloseView.ViewState.None))
+                    return false;
+            return true;
+        }
+
         /// <summary>The scene, each open view and its texts, focus, settings and clipboard.</summary>
         public static string Show()
         {
@@ -136,7 +145,7 @@ namespace Galnefen.Example
                 text.AppendLine($"view {view.name}: {view.viewState}");
             if (UnityEngine.Object.FindObjectsOfType<ErrorDisplayView>().FirstOrDefault() is ErrorDisplayView error)
                 text.AppendLine($"error view: {error.name}");
-            foreach (var label in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.text != ""))
+            foreach (var label in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.text != "" && Visible(t)))
                 text.AppendLine($"  {label.name}: {label.text}");
             var on = UnityEngine.Object.FindObjectsOfType<Toggle>().Where(t => t.isOn && !(t is SliderToggleButton)).Select(t => t.name);
             text.AppendLine("on: " + string.Join(", ", on));

@@ -117,9 +117,9 @@ namespace Galnefen.Example
         {
             GameObject root = CanvasRoot("AlertMenu");
             var controller = root.AddComponent<AlertMenuController>();
-            GameObject panel = Node("AlertPanel", root.transform, 960, 540, 900, 500);
-            panel.SetActive(false);
-            var view = AddView<AlertMenuView>(panel);
+            // Stays active while closed: Show fills the buttons before the view opens.
+            var view = AddView<AlertMenuView>(Node("AlertPanel", root.transform, 960, 540, 900, 500), false);
+            GameObject panel = view.gameObject;
             view.headerField = Label(panel.transform, "AlertHeader", "");
             view.contentField = Label(panel.transform, "AlertBody", "");
             view.timerField = Label(panel.transform, "AlertTimer", "");
@@ -136,7 +136,7 @@ namespace Galnefen.Example
             var controller = root.AddComponent<SettingsMenuController>();
             GameObject panel = Node("SettingsPanel", root.transform, 960, 540, 1800, 1000);
             panel.SetActive(false);
-            var view = AddView<SettingsMenuView>(panel);
+            var view = AddView<SettingsMenuView>(panel, true);
             view.leftAction = Action.Category_Left;
             view.rightAction = Action.Category_Right;
             view.closeAction = Action.Menu;
@@ -231,10 +231,10 @@ namespace Galnefen.Example
             return view;
         }
 
-        // Parts //
+        // Parts, shared with the tests //
 
         /// <summary>A box on the canvas centred at (x, y) in screen pixels.</summary>
-        static GameObject Node(string name, Transform parent, float x, float y, float width, float height, params Type[] components)
+        public static GameObject Node(string name, Transform parent, float x, float y, float width, float height, params Type[] components)
         {
             var types = new Type[components.Length + 1];
             types[0] = typeof(RectTransform);
@@ -247,10 +247,10 @@ namespace Galnefen.Example
             return go;
         }
 
-        static GameObject CanvasRoot(string name) =>
+        public static GameObject CanvasRoot(string name) =>
             Node(name, null, 960, 540, 1920, 1080, typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster), typeof(RelativeCanvasScale));
 
-        static TMP_Text Label(Transform parent, string name, string text)
+        public static TMP_Text Label(Transform parent, string name, string text)
         {
             Vector3 at = parent.position;
             var label = Node(name, parent, at.x, at.y, 0, 0, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
@@ -259,18 +259,18 @@ namespace Galnefen.Example
             return label;
         }
 
-        static ToggleButtonGroup Group(string name, Transform parent, Axis axis)
+        public static ToggleButtonGroup Group(string name, Transform parent, Axis axis)
         {
             var group = Node(name, parent, parent.position.x, parent.position.y, 0, 0, typeof(ToggleButtonGroup)).GetComponent<ToggleButtonGroup>();
             group.axis = axis;
             return group;
         }
 
-        static ToggleButton Button(string name, Transform parent, float x, float y, ToggleGroup group, string text,
+        public static ToggleButton Button(string name, Transform parent, float x, float y, ToggleGroup group, string text,
             ToggleButton.Behavior behavior = ToggleButton.Behavior.Button) =>
             Button<ToggleButton>(name, parent, x, y, group, text, behavior);
 
-        static T Button<T>(string name, Transform parent, float x, float y, ToggleGroup group, string text, ToggleButton.Behavior behavior)
+        public static T Button<T>(string name, Transform parent, float x, float y, ToggleGroup group, string text, ToggleButton.Behavior behavior)
             where T : ToggleButton
         {
             var button = Node(name, parent, x, y, 180, 60, typeof(Image), typeof(T)).GetComponent<T>();
@@ -280,17 +280,17 @@ namespace Galnefen.Example
             return button;
         }
 
-        static T AddView<T>(GameObject go) where T : OpenCloseView
+        public static T AddView<T>(GameObject go, bool activeOnlyWhileOpen) where T : OpenCloseView
         {
             go.AddComponent<Animator>().behaviours.Add(ScriptableObject.CreateInstance<SignalAnimationComplete>());
             var view = go.AddComponent<T>();
-            view.activateOnOpen = true;
-            view.deactivateOnClose = true;
+            view.activateOnOpen = activeOnlyWhileOpen;
+            view.deactivateOnClose = activeOnlyWhileOpen;
             return view;
         }
 
         /// <summary>A pool whose prefab is an inactive button template held inside the pool.</summary>
-        static PrefabPool Pool(string name, Transform parent, float x, float y, ToggleGroup group)
+        public static PrefabPool Pool(string name, Transform parent, float x, float y, ToggleGroup group)
         {
             var pool = Node(name, parent, x, y, 900, 180, typeof(PrefabPool)).GetComponent<PrefabPool>();
             GameObject template = Button(name + "Button", pool.transform, x, y, group, "").gameObject;
@@ -301,7 +301,7 @@ namespace Galnefen.Example
 
         /// <summary>A settings row: its own toggle in the category's option group, and an inner
         /// group for the controls that follow.</summary>
-        static SettingsOptionView OptionRow(string name, Transform parent, float y, ToggleGroup optionGroup, Option type, string key, string title)
+        public static SettingsOptionView OptionRow(string name, Transform parent, float y, ToggleGroup optionGroup, Option type, string key, string title)
         {
             GameObject row = Node(name, parent, 960, y, 1600, 80, typeof(Image), typeof(ToggleButton), typeof(SettingsOptionView));
             var rowToggle = row.GetComponent<ToggleButton>();
@@ -315,7 +315,7 @@ namespace Galnefen.Example
             return option;
         }
 
-        static SliderToggleButton SliderButton(string name, SettingsOptionView row, float min, float max)
+        public static SliderToggleButton SliderButton(string name, SettingsOptionView row, float min, float max)
         {
             row.group.toggleBehavior = ToggleButtonGroup.ToggleBehavior.ToggleOnSelect;
             Vector3 at = row.transform.position + new Vector3(200f, 0f, 0f);
@@ -333,7 +333,7 @@ namespace Galnefen.Example
             return slider;
         }
 
-        static DropdownToggleButtonChoices Choices(string name, Transform parent)
+        public static DropdownToggleButtonChoices Choices(string name, Transform parent)
         {
             GameObject go = Node(name, parent, 1160, 480, 400, 360, typeof(DropdownToggleButtonChoices), typeof(ScrollRect), typeof(ScrollToSelected));
             go.SetActive(false);
