@@ -104,9 +104,10 @@ namespace Galnefen
         // Called when the player wants to cancel the changes and exit the menu
         public virtual void CancelChanges()
         {
-            // Creates a new state object from the snapshot, so the view and the option views are
-            // rebound to it.
+            // Creates a new state object from the snapshot, so the root settings, the view and the
+            // option views are rebound to it.
             categoryState = SerializableState.FromJson(savedState, savedType) as SettingsState;
+            settingsState.SetState(categoryKey, categoryState);
             view.SetState(categoryState);
             ShowCurrentSettings();
         }
