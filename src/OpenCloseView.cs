@@ -75,7 +75,7 @@ namespace Galnefen
             }
         }
 
-        protected virtual void OnDisabled()
+        protected virtual void OnDisable()
         {
             switch (viewState)
             {
