@@ -21,5 +21,37 @@ namespace Galnefen.Tests
             Assert.True(Engine.RunUntil(() => open.IsCompleted, 120));
             Assert.True(view.isOpen);
         }
+
+        [Fact]
+        public void InstantCallsSwitchAtOnceAndInterruptedCallsEndWithoutTheirState()
+        {
+            Engine.Reset();
+            var go = new GameObject("View", typeof(Animator), typeof(OpenCloseView));
+            var animator = go.GetComponent<Animator>();
+            animator.behaviours.Add(ScriptableObject.CreateInstance<SignalAnimationComplete>());
+            Engine.AddToScene(go);
+            var view = go.GetComponent<OpenCloseView>();
+            view.deactivateOnClose = true;
+
+            view.OpenInstantly();
+            Assert.True(view.isOpen);
+            Assert.Equal(1f, animator.GetFloat("ManualTime"));
+
+            var open = view.Close();
+            var close = view.Open();
+            Assert.True(Engine.RunUntil(() => open.IsCompleted && close.IsCompleted, 120));
+            Assert.True(view.isOpen);
+
+            view.CloseInstantly();
+            Assert.True(view.isClosed);
+            Assert.False(go.activeSelf);
+
+            view.deactivateOnClose = false;
+            go.SetActive(true);
+            var opening = view.Open();
+            go.SetActive(false);
+            Assert.True(Engine.RunUntil(() => opening.IsCompleted, 10));
+            Assert.True(view.isOpen);
+        }
     }
 }
