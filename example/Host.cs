@@ -140,7 +140,10 @@ namespace Galnefen.Example
         {
             var text = new System.Text.StringBuilder();
             text.AppendLine($"scene: {Engine.activeScene}; screen {Screen.width}x{Screen.height} {Screen.fullScreenMode}; " +
-                $"ui scale {RelativeCanvasScale.scaleFactor.ToString(CultureInfo.InvariantCulture)}");
+                $"ui scale {RelativeCanvasScale.scaleFactor.ToString(CultureInfo.InvariantCulture)}, canvas " +
+                string.Join("/", UnityEngine.Object.FindObjectsOfType<CanvasScaler>().Select(c => c.scaleFactor.ToString("0.###", CultureInfo.InvariantCulture))) +
+                $"; cursor {(Cursor.visible ? "shown" : "hidden")}; sleep {(Screen.sleepTimeout == SleepTimeout.NeverSleep ? "never" : "system")}; " +
+                $"frame rate {Application.targetFrameRate}");
             foreach (var view in UnityEngine.Object.FindObjectsOfType<OpenCloseView>())
                 text.AppendLine($"view {view.name}: {view.viewState}");
             if (UnityEngine.Object.FindObjectsOfType<ErrorDisplayView>().FirstOrDefault() is ErrorDisplayView error)
