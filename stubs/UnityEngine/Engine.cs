@@ -95,6 +95,7 @@ namespace UnityEngine
             foreach (GameObject go in live.Where(g => g.transform.parent == null && !g.persistent).ToArray())
                 DestroyGameObject(go);
             activeScene = sceneName;
+            Console.WriteLine("[LoadScene] " + sceneName);
             if (scenes.TryGetValue(sceneName, out System.Action build)) Guard(build);
             else Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings");
         }
