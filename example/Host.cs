@@ -144,6 +144,7 @@ namespace Galnefen.Example
                 string.Join("/", UnityEngine.Object.FindObjectsOfType<CanvasScaler>().Select(c => c.scaleFactor.ToString("0.###", CultureInfo.InvariantCulture))) +
                 $"; cursor {(Cursor.visible ? "shown" : "hidden")}; sleep {(Screen.sleepTimeout == SleepTimeout.NeverSleep ? "never" : "system")}; " +
                 $"frame rate {Application.targetFrameRate}");
+            text.AppendLine("objects: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name)));
             foreach (var view in UnityEngine.Object.FindObjectsOfType<OpenCloseView>())
                 text.AppendLine($"view {view.name}: {view.viewState}");
             if (UnityEngine.Object.FindObjectsOfType<ErrorDisplayView>().FirstOrDefault() is ErrorDisplayView error)

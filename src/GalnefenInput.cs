@@ -251,6 +251,7 @@ namespace Galnefen
         private void Awake()
         {
             I = this;
+            DontDestroyOnLoad(gameObject);
         }
 
         public void OnEnable()

@@ -26,7 +26,8 @@ namespace Galnefen.Tests
             Assert.Null(Find<MainMenuView>());
             Assert.Same(box, GalnefenToolbox.I);
             Assert.Single(Object.FindObjectsOfType<GalnefenToolbox>());
-            Assert.NotNull(Find<GameSettings>());
+            Assert.Equal(new[] { "Toolbox", "ErrorManager", "PlatformManager", "InputManager", "SettingsManager" },
+                Object.FindObjectsOfType<Transform>().Select(t => t.name).Take(5));
         }
 
         [Fact]
