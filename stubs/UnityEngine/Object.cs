@@ -105,6 +105,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (!components.Any(have => required.m_Type0.IsInstanceOfType(have) && !have.destroyed)) AddComponent(required.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.name = name;
             c.gameObject = this;
