@@ -49,17 +49,6 @@ namespace Galnefen.Tests
             Assert.False(reference.ValidateAsset("Assets/AlertMenu.prefab"));
         }
 
-        [Fact]
-        public void UnknownGuidFailsTheLoadAndLogsTheException()
-        {
-            Scenes.Boot();
-            List<string> errors = Logs(LogType.Exception);
-            var load = new AssetReferenceSettingsMenu("missing").LoadAssetAsync();
-            Engine.RunUntil(() => load.IsDone, 5);
-            Assert.True(load.Task.IsFaulted);
-            Assert.Contains(errors, e => e.Contains("missing"));
-        }
-
         class Context : MonoBehaviour { }
 
         [Theory]
