@@ -158,12 +158,11 @@ namespace Galnefen.Example
 
         static SettingsCategoryController GraphicsCategory(Transform panel, ToggleButton header)
         {
-            GameObject category = Node("GraphicsCategory", panel, 960, 540, 0, 0, typeof(GraphicsCategoryController));
-            GameObject viewObject = Node("GraphicsView", category.transform, 960, 540, 0, 0, typeof(GraphicsCategoryView));
-            var view = viewObject.GetComponent<GraphicsCategoryView>();
-            view.optionGroup = Group("GraphicsOptions", viewObject.transform, Axis.Vertical);
+            var controller = Category<GraphicsCategoryController, GraphicsCategoryView>("Graphics", panel, header, "graphics");
+            var view = controller.graphicsView;
+            Transform rows = view.transform;
 
-            SettingsOptionView mode = OptionRow("DisplayMode", viewObject.transform, 800, view.optionGroup, Option.IntToggleList, view.displayModeKey, "Display Mode");
+            SettingsOptionView mode = OptionRow("DisplayMode", rows, 800, view.optionGroup, Option.IntToggleList, view.displayModeKey, "Display Mode");
             mode.intOffset = (int)DisplayMode.Windowed;
             mode.group.onLoseFocusTurnOffAll = false;
             Button("Windowed", mode.transform, 760, 800, mode.group, "Windowed", ToggleButton.Behavior.Toggle);
@@ -171,38 +170,41 @@ namespace Galnefen.Example
             Button("Fullscreen", mode.transform, 1160, 800, mode.group, "Fullscreen", ToggleButton.Behavior.Toggle);
             view.displayModeOption = mode;
 
-            SettingsOptionView resolution = OptionRow("Resolution", viewObject.transform, 700, view.optionGroup, Option.Custom, "", "Resolution");
+            SettingsOptionView resolution = OptionRow("Resolution", rows, 700, view.optionGroup, Option.Custom, "", "Resolution");
             var dropdown = Button<DropdownToggleButton>("ResolutionDropdown", resolution.transform, 1160, 700, resolution.group, "", ToggleButton.Behavior.Toggle);
             dropdown.textField = dropdown.gameObject.GetComponentInChildren<TMP_Text>(true);
-            dropdown.choiceView = Choices("ResolutionChoices", viewObject.transform);
+            dropdown.choiceView = Choices("ResolutionChoices", rows);
             view.resolutionOption = resolution;
             view.resolutionDropdown = dropdown;
 
-            SettingsOptionView scale = OptionRow("UIScale", viewObject.transform, 600, view.optionGroup, Option.FloatSlider, view.uiScaleKey, "UI Scale");
+            SettingsOptionView scale = OptionRow("UIScale", rows, 600, view.optionGroup, Option.FloatSlider, view.uiScaleKey, "UI Scale");
             view.uiSlider = SliderButton("UIScaleSlider", scale, 0.5f, 2f);
-
-            var controller = category.GetComponent<GraphicsCategoryController>();
-            controller.view = view;
-            controller.headerToggle = header;
-            controller.categoryKey = "graphics";
             return controller;
         }
 
         /// <summary>Audio runs through the base category controller and view.</summary>
         static SettingsCategoryController AudioCategory(Transform panel, ToggleButton header)
         {
-            GameObject category = Node("AudioCategory", panel, 960, 540, 0, 0, typeof(SettingsCategoryController));
-            GameObject viewObject = Node("AudioView", category.transform, 960, 540, 0, 0, typeof(SettingsCategoryView));
-            var view = viewObject.GetComponent<SettingsCategoryView>();
-            view.optionGroup = Group("AudioOptions", viewObject.transform, Axis.Vertical);
-            SliderButton("MasterSlider", OptionRow("MasterLevel", viewObject.transform, 800, view.optionGroup, Option.FloatSlider, "masterLevel", "Master"), 0f, 1f);
-            SliderButton("SfxSlider", OptionRow("SfxLevel", viewObject.transform, 700, view.optionGroup, Option.FloatSlider, "sfxLevel", "Effects"), 0f, 1f);
-            SliderButton("MusicSlider", OptionRow("MusicLevel", viewObject.transform, 600, view.optionGroup, Option.FloatSlider, "musicLevel", "Music"), 0f, 1f);
+            var controller = Category<SettingsCategoryController, SettingsCategoryView>("Audio", panel, header, "audio");
+            var view = controller.view;
+            Transform rows = view.transform;
+            SliderButton("MasterSlider", OptionRow("MasterLevel", rows, 800, view.optionGroup, Option.FloatSlider, "masterLevel", "Master"), 0f, 1f);
+            SliderButton("SfxSlider", OptionRow("SfxLevel", rows, 700, view.optionGroup, Option.FloatSlider, "sfxLevel", "Effects"), 0f, 1f);
+            SliderButton("MusicSlider", OptionRow("MusicLevel", rows, 600, view.optionGroup, Option.FloatSlider, "musicLevel", "Music"), 0f, 1f);
 
-            var controller = category.GetComponent<SettingsCategoryController>();
+            return controller;
+        }
+
+        /// <summary>A category's controller over a child view holding a vertical option group.</summary>
+        static TController Category<TController, TView>(string name, Transform panel, ToggleButton header, string key)
+            where TController : SettingsCategoryController where TView : SettingsCategoryView
+        {
+            var controller = Node(name + "Category", panel, 960, 540, 0, 0, typeof(TController)).GetComponent<TController>();
+            var view = Node(name + "View", controller.transform, 960, 540, 0, 0, typeof(TView)).GetComponent<TView>();
+            view.optionGroup = Group(name + "Options", view.transform, Axis.Vertical);
             controller.view = view;
             controller.headerToggle = header;
-            controller.categoryKey = "audio";
+            controller.categoryKey = key;
             return controller;
         }
 

@@ -54,14 +54,11 @@ namespace UnityEngine.EventSystems
             if (!Input.GetMouseButtonUp(0)) return;
             var pointer = new PointerEventData(this) { position = Input.mousePosition };
             var hits = new List<RaycastResult>();
-            foreach (GraphicRaycaster raycaster in FindLive<GraphicRaycaster>()) raycaster.Raycast(pointer, hits);
+            foreach (GraphicRaycaster raycaster in FindObjectsOfType<GraphicRaycaster>()) raycaster.Raycast(pointer, hits);
             Selectable target = hits.Select(h => h.gameObject.GetComponentInParent<Selectable>()).LastOrDefault(s => s != null && s.interactable);
             if (target == null) return;
             target.Select();
             target.Press();
         }
-
-        static IEnumerable<T> FindLive<T>() where T : Component =>
-            Engine.liveObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>());
     }
 }

@@ -29,8 +29,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             T clone = Instantiate(original, parent);
-            Component c = clone as Component;
-            GameObject go = c != null ? c.gameObject : clone as GameObject;
+            GameObject go = GameObjectOf(clone);
             if (go != null) go.transform.position = position;
             return clone;
         }
@@ -40,7 +39,7 @@ namespace UnityEngine
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             Component comp = original as Component;
-            GameObject source = comp != null ? comp.gameObject : original as GameObject;
+            GameObject source = GameObjectOf(original);
             if (source == null) return (T)Cloner.CloneLoose(original);
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject copy = Cloner.CloneHierarchy(source, map);
@@ -60,9 +59,12 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target is Component c ? c.gameObject : target as GameObject;
+            GameObject go = GameObjectOf(target);
             if (go != null) go.transform.root.gameObject.persistent = true;
         }
+
+        /// <summary>The object itself when it is a GameObject, else the one a component sits on.</summary>
+        static GameObject GameObjectOf(Object target) => target is Component c ? c.gameObject : target as GameObject;
 
         /// <summary>The enabled components of type T on active objects of the running scene.</summary>
         public static T[] FindObjectsOfType<T>() where T : Component =>
