@@ -6,18 +6,12 @@ using Galnefen.Example;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Xunit;
+using static Galnefen.Tests.Session;
 
 namespace Galnefen.Tests
 {
     public class AssetAndAsyncTests
     {
-        static List<string> Logs(LogType kind)
-        {
-            var logs = new List<string>();
-            Application.logMessageReceived += (text, stack, type) => { if (type == kind) logs.Add(text); };
-            return logs;
-        }
-
         [Fact]
         public void ComponentReferenceLoadsInstantiatesBothWaysAndReleases()
         {

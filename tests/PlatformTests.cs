@@ -89,11 +89,10 @@ namespace Galnefen.Tests
         public void UnknownDisplayModesLogAnErrorAndFallBack()
         {
             Engine.Reset();
-            int errors = 0;
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error) errors++; };
+            List<string> errors = Session.Logs(LogType.Error);
             Assert.Equal(DisplayMode.Unsupported, PlatformState.GetDisplayMode((FullScreenMode)99));
             Assert.Equal(FullScreenMode.ExclusiveFullScreen, PlatformState.GetFullScreenMode(DisplayMode.Unsupported));
-            Assert.Equal(2, errors);
+            Assert.Equal(2, errors.Count);
         }
 
         [Theory]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Galnefen.Example;
 using UnityEngine;
@@ -10,6 +11,14 @@ namespace Galnefen.Tests
         public static void Run(params string[] lines)
         {
             foreach (string line in lines) Host.Execute(line);
+        }
+
+        /// <summary>The messages logged with the given type from now on.</summary>
+        public static List<string> Logs(LogType kind)
+        {
+            var logs = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => { if (type == kind) logs.Add(text); };
+            return logs;
         }
 
         public static T Find<T>() where T : Component => Object.FindObjectsOfType<T>().FirstOrDefault();

@@ -71,8 +71,7 @@ namespace Galnefen.Tests
         public void BoolToggleAndIntDropdownRowsOnlyWarn(Option type, string key, string warning)
         {
             SettingsOptionView row = Row(type, key, out _);
-            var warnings = new List<string>();
-            Application.logMessageReceived += (text, stack, logType) => { if (logType == LogType.Warning) warnings.Add(text); };
+            List<string> warnings = Logs(LogType.Warning);
             var state = new Flags { vsync = true, count = 3 };
             row.SetState(state);
             Assert.Equal(new[] { warning }, warnings);

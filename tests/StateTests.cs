@@ -59,8 +59,7 @@ namespace Galnefen.Tests
         public void FromJsonGivesADefaultForMissingTextAndLogsNullForBadText(string json, bool made, bool logged)
         {
             Engine.Reset();
-            var errors = new List<string>();
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+            List<string> errors = Session.Logs(LogType.Error);
             BaseSettings state = SerializableState.FromJson<BaseSettings>(json);
             Assert.Equal(made, state != null);
             Assert.Equal(logged, errors.Count == 1 && errors[0].StartsWith("Tried to deserialize SerializableState"));
@@ -70,8 +69,7 @@ namespace Galnefen.Tests
         public void SettingAValueOfTheWrongTypeLogsAndKeepsTheOldValue()
         {
             BaseSettings state = Defaults();
-            var errors = new List<string>();
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+            List<string> errors = Session.Logs(LogType.Error);
             state.audio.SetString("sfxLevel", "loud");
             Assert.Equal(1f, state.audio.sfxLevel);
             Assert.Single(errors);
