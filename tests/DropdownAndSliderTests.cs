@@ -13,7 +13,8 @@ namespace Galnefen.Tests
         public void DropdownOpensOnTheCurrentChoiceAndCancelDismissesAndRefocuses()
         {
             Scenes.Boot();
-            Run("down", "down", "confirm", "wait 0.5", "down", "down", "confirm", "confirm");
+            OpenSettings();
+            Run("down", "down", "confirm", "confirm");
             var choices = Find<DropdownToggleButtonChoices>();
             Assert.Same(choices.buttonGroup, ToggleButtonGroup.focusedGroup);
             Assert.Equal(2, choices.buttonGroup.selectedIndex);

@@ -9,13 +9,11 @@ namespace Galnefen.Tests
 {
     public class GraphicsCategoryTests
     {
-        static BaseSettings State => (BaseSettings)GameSettings.I.state;
-
         /// <summary>Picks 1280 x 1024 in the resolution dropdown and presses Apply.</summary>
         static SettingsMenuController ApplyNewResolution()
         {
             Scenes.Boot();
-            Run("down", "down", "confirm", "wait 0.5");
+            OpenSettings();
             var dropdown = Find<DropdownToggleButton>();
             Assert.Equal(new[] { "1280 x 720 (16:9)", "1280 x 1024 (5:4)", "1920 x 1080 (16:9)" }, dropdown.choiceList);
             Assert.Equal(2, dropdown.currentIndex);
@@ -58,8 +56,7 @@ namespace Galnefen.Tests
         {
             Scenes.Boot();
             Screen.fullScreenMode = FullScreenMode.Windowed;
-            Run("down", "down", "confirm", "wait 0.5");
-            var scaler = Find<SettingsMenuController>().GetComponent<CanvasScaler>();
+            var scaler = OpenSettings().GetComponent<CanvasScaler>();
             Assert.Equal(DisplayMode.Windowed, State.graphics.displayMode);
             Assert.True(Named<ToggleButton>("Windowed").isOn);
             Assert.Equal(0.625f, scaler.scaleFactor, 3);

@@ -13,6 +13,15 @@ namespace Galnefen.Tests
             foreach (string line in lines) Host.Execute(line);
         }
 
+        /// <summary>Opens the settings menu from the main menu and waits for it to finish opening.</summary>
+        public static SettingsMenuController OpenSettings()
+        {
+            Run("down", "down", "confirm", "wait 0.5");
+            return Find<SettingsMenuController>();
+        }
+
+        public static BaseSettings State => (BaseSettings)GameSettings.I.state;
+
         /// <summary>The messages logged with the given type from now on.</summary>
         public static List<string> Logs(LogType kind)
         {

@@ -10,14 +10,6 @@ namespace Galnefen.Tests
 {
     public class SettingsMenuTests
     {
-        static SettingsMenuController OpenSettings()
-        {
-            Run("down", "down", "confirm", "wait 0.5");
-            return Find<SettingsMenuController>();
-        }
-
-        static BaseSettings State => (BaseSettings)GameSettings.I.state;
-
         [Fact]
         public void SettingsOpenFromTheMainMenuSwitchCategoriesWithWrapAndCloseOnceCached()
         {

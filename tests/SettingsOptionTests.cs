@@ -28,14 +28,11 @@ namespace Galnefen.Tests
             return row;
         }
 
-        static BaseSettings State => (BaseSettings)GameSettings.I.state;
-
         [Fact]
         public void ToggleListRowWritesItsKeyAndCancelRestoresTheValueAndDirtyFlag()
         {
             Scenes.Boot();
-            Run("down", "down", "confirm", "wait 0.5");
-            SettingsCategoryController graphics = Find<SettingsMenuController>().categories[0];
+            SettingsCategoryController graphics = OpenSettings().categories[0];
             Run("down", "confirm", "click 760 800");
             Assert.Equal(DisplayMode.Windowed, State.graphics.displayMode);
             Assert.True(graphics.isDirty);
