@@ -23,6 +23,7 @@ namespace Galnefen
 
         private ToggleButtonGroup savedGroup;
         private bool timerActive;
+        private int timerCount;
 
         public void Show(string header, string content, params string[] options)
         {
@@ -86,6 +87,7 @@ namespace Galnefen
         public async void StartTimer(int seconds)
         {
             timerActive = true;
+            int timer = ++timerCount;
             timerField.gameObject.SetActive(true);
 
             // Shows each value from seconds down to 0 for about a second each. For example, 15
@@ -96,14 +98,14 @@ namespace Galnefen
                 seconds--;
                 try
                 {
-                    await AsyncUtils.WaitForSeconds(1f);
+                    await AsyncUtils.WaitForSeconds(1f, this);
                 }
-                catch { }
+                catch (AsyncHaltedException) { return; }
 
                 // timerActive is cleared by OnCloseStart, so a prompt that closed before expiry
-                // returns here without reporting. Errors from the wait above are swallowed and the
-                // count carries on.
-                if (!timerActive) { return; }
+                // returns here without reporting, and a later StartTimer ends this count. The wait
+                // above halts it once play stops or the view is disabled.
+                if (!timerActive || timer != timerCount) { return; }
             }
             onTimerExpire?.Invoke();
         }

@@ -94,13 +94,13 @@ namespace Galnefen
             builder.Append("mailto:bugs@game-studio.example");
 
             builder.Append("?subject=");
-            // The subject and body are URI-escaped so that spaces, newlines and the report's
-            // symbols survive inside the mail link.
-            builder.Append(Uri.EscapeUriString(Application.productName + " Crash (" + BuildData.I.buildVersion + ")"));
+            // The subject and body are escaped as data so that spaces, newlines and the report's
+            // symbols, & # ? included, survive inside the mail link.
+            builder.Append(Uri.EscapeDataString(Application.productName + " Crash (" + BuildData.I.buildVersion + ")"));
             
             builder.Append("&body=");
-            builder.Append(Uri.EscapeUriString("Please describe what you were doing when the crash occurred:\n\n\n\nDebug Output:\n"));
-            builder.Append(Uri.EscapeUriString(fullError));
+            builder.Append(Uri.EscapeDataString("Please describe what you were doing when the crash occurred:\n\n\n\nDebug Output:\n"));
+            builder.Append(Uri.EscapeDataString(fullError));
             
             Application.OpenURL(builder.ToString());
         }

@@ -529,7 +529,7 @@ namespace Galnefen
             // Subtracting the world point of the screen origin at the same depth turns a position
             // into an offset; e.g. pos (1,0,0) gives the world width of one pixel at 1 unit in
             // front.
-            return WorldPos(pos) - cam.ScreenToWorldPoint(Vector3.forward);
+            return WorldPos(pos, cam) - cam.ScreenToWorldPoint(Vector3.forward);
         }
 
         public static Vector3 WorldPos(Vector3 pos, Vector3 planeNormal, Vector3 planeOrigin, Camera cam = null)
@@ -707,6 +707,7 @@ namespace Galnefen
             size.z = 0.0f;
             Vector3 origin = Vector3.zero;
             Gizmos.color = Color.cyan;
+            if (gestures == null) { return; }
             foreach (Touch.Gesture g in gestures)
             {
                 if (g.active)

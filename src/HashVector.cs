@@ -1,7 +1,8 @@
 /*
- * HashVector snaps a 2D position to a grid and uses the resulting hash as its identity.
+ * HashVector snaps a 2D position to a grid and uses the resulting cell as its identity.
  * GetHashCode scales each coordinate by 1000 * hashScale, rounds it, adds a fixed offset and
- * hashes the pair. Both == and Equals compare those hashes.
+ * hashes the pair. Both == and Equals compare the rounded cells, so colliding hashes never make
+ * two cells equal.
  */
 using System;
 using UnityEngine;
@@ -26,14 +27,14 @@ namespace Galnefen {
             return string.Format($"({Mathf.RoundToInt(vector.x)}, {Mathf.RoundToInt(vector.y)} / {GetHashCode()})");
         }
         /// <summary>
-        /// Equality is decided by the hash alone, so two positions that round into the same cell
+        /// Equality is decided by the cell alone, so two positions that round into the same cell
         /// are equal.
         /// </summary>
         public static bool operator ==(HashVector a, HashVector b) {
-            return (a.GetHashCode() == b.GetHashCode());
+            return (Cell(a.vector, a.hashScale) == Cell(b.vector, b.hashScale));
         }
         public static bool operator !=(HashVector a, HashVector b) {
-            return !(a.GetHashCode() == b.GetHashCode());
+            return !(a == b);
         }
         public override bool Equals(object obj) {
             if (obj == null) {
@@ -41,14 +42,17 @@ namespace Galnefen {
             }
             if (obj is HashVector) {
                 HashVector other = (HashVector)obj;
-                return GetHashCode() == other.GetHashCode();
+                return this == other;
             }
-            // A bare Vector2 is hashed with this instance's hashScale, so whether they are equal
+            // A bare Vector2 is snapped with this instance's hashScale, so whether they are equal
             // depends on the scale of the HashVector side.
             if (obj is Vector2) {
-                return GetHashCode() == GetHashCode((Vector2)obj, hashScale);
+                return Cell(vector, hashScale) == Cell((Vector2)obj, hashScale);
             }
             return false;
+        }
+        private static (int, int) Cell(Vector2 position, float hashScale) {
+            return (Mathf.RoundToInt(position.x * 1000 * hashScale), Mathf.RoundToInt(position.y * 1000 * hashScale));
         }
         public override int GetHashCode() {
             return GetHashCode(vector, hashScale);

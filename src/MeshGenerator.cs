@@ -41,7 +41,8 @@ namespace Galnefen
 
         void Awake()
         {
-            // Generate uses these two properties, so it relies on Awake having run first.
+            // Generate uses these two properties, so it relies on Awake or CreateGenerator having
+            // set them first.
             meshFilter = GetComponent<MeshFilter>();
             meshRenderer = GetComponent<MeshRenderer>();
 
@@ -97,6 +98,9 @@ namespace Galnefen
 
             meshGen.outline = path;
             meshGen.material = material;
+            // An inactive object has not run Awake, so the components are looked up here too.
+            meshGen.meshFilter = gameObject.GetComponent<MeshFilter>();
+            meshGen.meshRenderer = gameObject.GetComponent<MeshRenderer>();
 
             // The result is not checked: an outline with fewer than three points leaves a
             // generator with no mesh.

@@ -41,10 +41,13 @@ namespace Galnefen
             PollDisplay();
             PollInput();
 
-            // Set on every call, not only on change: the cursor shows exactly while isUsingMouse
-            // is true, and sleep is blocked while the active controller is a connected joystick.
-            Cursor.visible = isUsingMouse;
-            Screen.sleepTimeout = isUsingGamepad ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
+            // Set on every call, not only on change, each behind the controller's own flag: the
+            // cursor shows exactly while isUsingMouse is true, and sleep is blocked while the
+            // active controller is a connected joystick.
+            if (PlatformController.I.controllersHideMouse)
+                Cursor.visible = isUsingMouse;
+            if (PlatformController.I.controllersDisableSleep)
+                Screen.sleepTimeout = isUsingGamepad ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
         }
 
         /// <summary>

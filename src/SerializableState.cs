@@ -73,7 +73,7 @@ namespace Galnefen
             if (property == null)
                 Debug.LogError("Cannot find key '" + key + "' in " + type.Name);
 
-            return property.GetValue(this);
+            return property?.GetValue(this);
         }
 
         public void SetInt(string key, int setValue)

@@ -59,8 +59,8 @@ namespace Galnefen
         void Signal(Animator animator, int layerIndex)
         {
             // Calls the method named by signal on every MonoBehaviour of the animator's GameObject
-            // that has one.
-            animator.gameObject.SendMessage(signal);
+            // that has one, with sendOptions deciding whether a missing receiver is an error.
+            animator.gameObject.SendMessage(signal, sendOptions);
             signaled = true;
         }
     }

@@ -46,9 +46,9 @@ namespace Galnefen {
 					animator = GetComponent<Animator>();
 					if (animator == null) {
 						Debug.LogError(name + " is set to use an animator, but none is present!", this);
+					} else {
+						animator.SetBool(animatorBool, isOn);
 					}
-
-					animator.SetBool(animatorBool, isOn);
 				}
 			}
 		}
@@ -63,7 +63,7 @@ namespace Galnefen {
 
 		private void OnToggleChanged (bool toggleOn) {
 			if (Application.isPlaying) {
-				if (useAnimator) {
+				if (useAnimator && animator != null) {
 					animator.SetBool(animatorBool, toggleOn);
 				}
 

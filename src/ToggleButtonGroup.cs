@@ -375,21 +375,26 @@ namespace Galnefen {
 			}
 
 			// Check if there is an interactable toggle on that index.
-			// If not, move in direction until we find one or reach the end.
+			// If not, move in direction until we find one, wrapping under the same rule, and stop
+			// once the search comes back to where it began.
+			int firstIndex = nextIndex;
 			while (!IsValidToggle(sortedToggles[nextIndex])) {
 				nextIndex += dir;
 				if (dir < 0 && nextIndex < 0) {
-					if (wrapSelection) {
-						return sortedToggles.Count - 1;
+					if (wrapSelection && allowWrap) {
+						nextIndex = sortedToggles.Count - 1;
 					} else {
 						return selectedIndex;
 					}
 				} else if (dir > 0 && nextIndex >= sortedToggles.Count) {
-					if (wrapSelection) {
-						return 0;
+					if (wrapSelection && allowWrap) {
+						nextIndex = 0;
 					} else {
 						return selectedIndex;
 					}
+				}
+				if (nextIndex == firstIndex) {
+					return firstIndex;
 				}
 			}
 

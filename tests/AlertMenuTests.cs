@@ -44,6 +44,15 @@ namespace Galnefen.Tests
             Run("wait 0.5", "confirm", "confirm", "wait 0.5");
             Assert.True(prompt.IsCompletedSuccessfully);
             Assert.Same(alert, GalnefenToolbox.I.GetAlertMenu().Result);
+
+            // A timed prompt answered at once leaves no countdown behind to expire the next one.
+            Task<bool> answered = alert.PromptConfirmTimer("Keep?", "Soon.", 1);
+            Run("wait 0.5", "right", "confirm", "wait 0.5");
+            Assert.False(answered.Result);
+            Task<bool> timed = alert.PromptConfirmTimer("Keep?", "Later.", 3);
+            Assert.False(Engine.RunUntil(() => timed.IsCompleted, 150, Host.FrameTime, 16));
+            Run("right", "right", "confirm", "wait 0.5");
+            Assert.True(timed.Result);
         }
     }
 }

@@ -28,15 +28,16 @@ namespace Galnefen.Tests
             ((p[b].x - p[a].x) * (p[c].y - p[a].y) - (p[b].y - p[a].y) * (p[c].x - p[a].x)) / 2f;
 
         [Theory]
-        [InlineData(false, 4f)]
-        [InlineData(true, 3f)]
-        public void OutlineBecomesAFlatMeshThatCoversItExactly(bool concave, float area)
+        [InlineData(false, 4f, true)]
+        [InlineData(true, 3f, false)]
+        public void OutlineBecomesAFlatMeshThatCoversItExactly(bool concave, float area, bool active)
         {
             Engine.Reset();
             var outline = concave
                 ? new List<Vector2> { new Vector2(0, 0), new Vector2(2, 0), new Vector2(2, 1), new Vector2(1, 1), new Vector2(1, 2), new Vector2(0, 2) }
                 : new List<Vector2> { new Vector2(0, 0), new Vector2(0, 2), new Vector2(2, 2), new Vector2(2, 0) };
             var go = Engine.AddToScene(new GameObject("Shape"));
+            go.SetActive(active);
             var material = new Material();
             MeshGenerator generator = MeshGenerator.CreateGenerator(go, outline, material);
             generator.colorVertexes = true;

@@ -200,6 +200,13 @@ namespace Galnefen.Tests
             Assert.True((screen - new Vector3(1176, 648, 10)).magnitude < 1e-3f);
             Assert.True((GalnefenInput.WorldPos(new Vector3(960, 540, 0)) - new Vector3(0, 0, -9)).magnitude < 1e-3f);
             Assert.True((GalnefenInput.WorldPos(screen, Vector3.back, Vector3.zero) - new Vector3(2, 1, 0)).magnitude < 1e-3f);
+
+            var other = new GameObject("Other", typeof(Camera));
+            other.transform.position = new Vector3(5, 0, -10);
+            Engine.AddToScene(other);
+            Vector3 pixel = GalnefenInput.WorldScale(new Vector3(1, 0, 0));
+            Assert.True(pixel.x > 0f);
+            Assert.True((GalnefenInput.WorldScale(new Vector3(1, 0, 0), other.GetComponent<Camera>()) - pixel).magnitude < 1e-3f);
         }
     }
 }

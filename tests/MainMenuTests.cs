@@ -69,6 +69,7 @@ namespace Galnefen.Tests
         public void ErrorButtonShowsTheCrashReportAndItsButtonsWork()
         {
             Scenes.Boot();
+            Application.productName = "Q&A #1?";
             Run("up", "up", "confirm", "wait 0.2");
 
             var report = Find<ErrorDisplayController>();
@@ -84,7 +85,7 @@ namespace Galnefen.Tests
             Assert.Equal("1.0.0\n" + stack.Replace("\r", "") + "\n", GUIUtility.systemCopyBuffer.Replace("\r", ""));
             Run("left", "confirm");
             string mail = Assert.Single(Application.openedURLs);
-            Assert.StartsWith("mailto:bugs@game-studio.example?subject=Galnefen%20Example%20Crash%20(1.0.0)&body=Please%20describe", mail);
+            Assert.StartsWith("mailto:bugs@game-studio.example?subject=Q%26A%20%231%3F%20Crash%20%281.0.0%29&body=Please%20describe", mail);
             Assert.DoesNotContain(" ", mail);
 
             Run("screen 1080 1920", "wait 0.1");

@@ -42,6 +42,15 @@ namespace Galnefen.Tests
             Assert.Same(pad, PlatformState.activeController);
             Assert.False(Cursor.visible);
             Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+
+            // With both flags off, going back to the mouse leaves the cursor and sleep alone.
+            PlatformController.I.controllersHideMouse = false;
+            PlatformController.I.controllersDisableSleep = false;
+            Input.mousePosition = new Vector3(310, 200, 0);
+            Engine.Frame(1f / 60f);
+            Assert.True(PlatformState.isUsingMouse);
+            Assert.False(Cursor.visible);
+            Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
         }
 
         // Only a connected joystick takes the session out of mouse mode and keeps the device awake;

@@ -12,6 +12,7 @@ namespace Galnefen.Tests
         [InlineData(-0.04f, 0.2f, 0.04f, 0.2f, 0.01f, true)]
         [InlineData(1.0001f, 2f, 1.0004f, 2f, 1f, true)]
         [InlineData(1.0004f, 2f, 1.0006f, 2f, 1f, false)]
+        [InlineData(0f, 0f, 1f, 33f, 0.001f, false)]
         public void HashVectorsAreEqualWithinOneGridCell(float ax, float ay, float bx, float by, float scale, bool equal)
         {
             var a = new HashVector(new Vector2(ax, ay), scale);

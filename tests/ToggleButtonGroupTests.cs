@@ -24,20 +24,30 @@ namespace Galnefen.Tests
             Build(Axis.Horizontal, out buttons, (700, 500), (100, 500), (300, 500), (500, 500));
 
         [Theory]
-        [InlineData(true, -1, "left", "B0")]
-        [InlineData(false, -1, "left", "B1")]
-        [InlineData(false, -1, "right right right right", "B0")]
-        [InlineData(true, -1, "right right right right", "B1")]
-        [InlineData(true, 2, "right", "B3")]
-        [InlineData(true, 0, "left", "B3")]
-        public void RowStepsInPositionOrderSkipInvalidTogglesAndWrapOnlyWhenAllowed(bool wrap, int disabled, string moves, string expected)
+        [InlineData(true, "", "left", "B0")]
+        [InlineData(false, "", "left", "B1")]
+        [InlineData(false, "", "right right right right", "B0")]
+        [InlineData(true, "", "right right right right", "B1")]
+        [InlineData(true, "2", "right", "B3")]
+        [InlineData(true, "0", "left", "B3")]
+        [InlineData(true, "1 0", "right right", "B2")]
+        [InlineData(true, "0", "hold", "B3")]
+        public void RowStepsInPositionOrderSkipInvalidTogglesAndWrapOnlyWhenAllowed(bool wrap, string disabled, string moves, string expected)
         {
             ToggleButtonGroup group = Row(out ToggleButton[] buttons);
             group.wrapSelection = wrap;
-            if (disabled >= 0) buttons[disabled].interactable = false;
+            foreach (string index in disabled.Split(' ', System.StringSplitOptions.RemoveEmptyEntries))
+                buttons[int.Parse(index)].interactable = false;
             group.Focus();
             Run("wait 0.1");
-            Run(moves.Split(' '));
+            foreach (string move in moves.Split(' '))
+            {
+                // "hold" keeps right down long enough to repeat twice.
+                if (move != "hold") { Run(move); continue; }
+                Rewired.ReInput.players.GetPlayer(0).SetButton(VoRewired.Action.Menu_Right, true);
+                Run("wait 0.65");
+                Rewired.ReInput.players.GetPlayer(0).SetButton(VoRewired.Action.Menu_Right, false);
+            }
             Assert.Equal(expected, group.selectedToggle.name);
         }
 

@@ -139,13 +139,13 @@ namespace UnityEngine
             return default(T);
         }
 
-        /// <summary>Calls the named method on every MonoBehaviour of this object; logs an error when none has it.</summary>
-        public void SendMessage(string methodName)
+        /// <summary>Calls the named method on every MonoBehaviour of this object; logs an error when none has it and one is required.</summary>
+        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour && Engine.Send(c, methodName)) received = true;
-            if (!received) Debug.LogError($"SendMessage {methodName} has no receiver!", this);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!", this);
         }
 
         /// <summary>This object and all its descendants, parents first.</summary>
