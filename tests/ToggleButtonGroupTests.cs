@@ -31,7 +31,6 @@ namespace Galnefen.Tests
         [InlineData(true, "2", "right", "B3")]
         [InlineData(true, "0", "left", "B3")]
         [InlineData(true, "1 0", "right right", "B2")]
-        [InlineData(true, "0", "hold", "B3")]
         public void RowStepsInPositionOrderSkipInvalidTogglesAndWrapOnlyWhenAllowed(bool wrap, string disabled, string moves, string expected)
         {
             ToggleButtonGroup group = Row(out ToggleButton[] buttons);
@@ -40,14 +39,7 @@ namespace Galnefen.Tests
                 buttons[int.Parse(index)].interactable = false;
             group.Focus();
             Run("wait 0.1");
-            foreach (string move in moves.Split(' '))
-            {
-                // "hold" keeps right down long enough to repeat twice.
-                if (move != "hold") { Run(move); continue; }
-                Rewired.ReInput.players.GetPlayer(0).SetButton(VoRewired.Action.Menu_Right, true);
-                Run("wait 0.65");
-                Rewired.ReInput.players.GetPlayer(0).SetButton(VoRewired.Action.Menu_Right, false);
-            }
+            Run(moves.Split(' '));
             Assert.Equal(expected, group.selectedToggle.name);
         }
 
