@@ -62,9 +62,8 @@ namespace Galnefen {
         /// to 0, and both give the same hash.
         /// </summary>
         public static int GetHashCode(Vector2 position, float hashScale = 1) {
-            return (Tuple.Create(
-                Mathf.RoundToInt(position.x * 1000 * hashScale) + 1073741823,
-                Mathf.RoundToInt(position.y * 1000 * hashScale) + 1073741823)).GetHashCode();
+            var (x, y) = Cell(position, hashScale);
+            return (Tuple.Create(x + 1073741823, y + 1073741823)).GetHashCode();
         }
     }
 }
