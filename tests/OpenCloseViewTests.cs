@@ -52,6 +52,12 @@ namespace Galnefen.Tests
             go.SetActive(false);
             Assert.True(Engine.RunUntil(() => opening.IsCompleted, 10));
             Assert.True(view.isOpen);
+
+            go.SetActive(true);
+            var closing = view.Close();
+            go.SetActive(false);
+            Assert.True(Engine.RunUntil(() => closing.IsCompleted, 10));
+            Assert.True(view.isClosed);
         }
     }
 }
