@@ -227,10 +227,10 @@ namespace Galnefen
         public const float HoldDist = 0.020f;
 
         /// <summary>
-        /// Equals int.MinValue. The cleanup in Update only checks gestures whose touch ID is zero
-        /// or more, so gestures with negative IDs are never ended there.
+        /// The cleanup in Update only checks gestures whose touch ID is zero or more, so gestures
+        /// with negative IDs are never ended there.
         /// </summary>
-        public const int InvalidTouchId = -2147483648;
+        public const int InvalidTouchId = int.MinValue;
 
         /// <summary>
         /// One slot per tracked pointer, found again by touch ID through GetGestureIndex. Slots are

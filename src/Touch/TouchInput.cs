@@ -182,10 +182,10 @@ namespace Galnefen.Touch {
             // dif from current position to last moved position
             Vector2 holdDif = curPos - holdPos;
             // if the current position is within 2% of the edge of the screen from the last moved position, track held time
-            if (holdDif.magnitude <= 0.02f * minDim) {
+            if (holdDif.magnitude <= GalnefenInput.HoldDist * minDim) {
                 holdTime += Time.deltaTime;
                 // and if the touch is setup to hold for a while...
-                if (holdTime > 0.200f) {
+                if (holdTime > GalnefenInput.HoldTime) {
                     // While the pointer is held, a Hold is emitted every tick and the method
                     // returns before the direction, root and flick logic. firstHold stays true
                     // until a movement ends a hold of at least 0.2 s.
@@ -200,7 +200,7 @@ namespace Galnefen.Touch {
                 }
             // if the position has moved enough to register...
             } else {
-                if (holdTime >= 0.200) hasHeld = true; // if this movement ended a momentarily held position, call it officially held
+                if (holdTime >= GalnefenInput.HoldTime) hasHeld = true; // if this movement ended a momentarily held position, call it officially held
                 holdPos = curPos;
                 holdTime = 0;
                 hasMoved = true;
@@ -276,20 +276,20 @@ namespace Galnefen.Touch {
             }
             // A tap requires a release within 0.5 s of touch-down and net movement under 4% of the
             // larger dimension, which is 76.8 px on 1920x1080.
-            if (released && saveLifeTime < 0.500f) {
+            if (released && saveLifeTime < GalnefenInput.TapTime) {
                 // NOT a flick. Consider a tap if...
                 float totalMovement = (saveStartPos - saveCurPos).magnitude / minDim; // not much movement between touches
                 float dt = Time.time - GalnefenInput.I.lastTapTime; // was recent
                 float dTapPos = (saveCurPos - GalnefenInput.I.lastTapPos).magnitude / minDim; // was close
                 // failure to meet any of these means this is a new tap
-                if (totalMovement < 0.040f) {
+                if (totalMovement < GalnefenInput.TapDist) {
                     var n = GalnefenInput.I.NewTap();
                         n.touchID = myId;
                         n.pos = saveCurPos;
                     // Example: the previous tap was 0.2 s ago and 100 px away on a 1920-wide
                     // screen, giving 0.052, which is under 0.08. The count therefore becomes
                     // lastTapCount + 1.
-                    if (dt < 0.350f && dTapPos < 0.080f) {
+                    if (dt < GalnefenInput.DoubleTapTime && dTapPos < GalnefenInput.DoubleTapDist) {
                         n.count = GalnefenInput.I.lastTapCount + 1; // multi tap
                     } else {
                         n.count = 1; // new tap
