@@ -151,7 +151,7 @@ namespace Galnefen.Touch {
         // very slightly delayed
         public void Tick(Vector2 curPos, bool released = false) {
             if (consumed) return;
-            float minDim = Mathf.Max(Screen.width, Screen.height);
+            float maxDim = Mathf.Max(Screen.width, Screen.height);
             Vector2 difCur = curPos - prevPos; // currentPosition that leads to the right and makes the old position trail behind
             Vector2 difRootCur = rootPos - curPos;
             Vector2 savRootPos = rootPos;
@@ -182,7 +182,7 @@ namespace Galnefen.Touch {
             // dif from current position to last moved position
             Vector2 holdDif = curPos - holdPos;
             // if the current position is within 2% of the edge of the screen from the last moved position, track held time
-            if (holdDif.magnitude <= GalnefenInput.HoldDist * minDim) {
+            if (holdDif.magnitude <= GalnefenInput.HoldDist * maxDim) {
                 holdTime += Time.deltaTime;
                 // and if the touch is setup to hold for a while...
                 if (holdTime > GalnefenInput.HoldTime) {
@@ -205,7 +205,7 @@ namespace Galnefen.Touch {
                 holdTime = 0;
                 hasMoved = true;
             // and if is far enough from start to flick...
-                if ((curPos - rootPos).magnitude > 0.20f * minDim) {
+                if ((curPos - rootPos).magnitude > 0.20f * maxDim) {
                     canFlick = true;
                 }
             }
@@ -256,7 +256,7 @@ namespace Galnefen.Touch {
                 touchID = 0; // reset touch pointer so we don't consume something else accidentally
             }
             if (consumed) return;
-            float minDim = Mathf.Max(Screen.width, Screen.height);
+            float maxDim = Mathf.Max(Screen.width, Screen.height);
             // A flick needs a known direction, plus either armed flicking or a release. The return
             // below stops one gesture from producing both a flick and a tap.
             if ((canFlick || released) && dir.sqrMagnitude > 0) { //only flick if has passed initial direction
@@ -278,9 +278,9 @@ namespace Galnefen.Touch {
             // larger dimension, which is 76.8 px on 1920x1080.
             if (released && saveLifeTime < GalnefenInput.TapTime) {
                 // NOT a flick. Consider a tap if...
-                float totalMovement = (saveStartPos - saveCurPos).magnitude / minDim; // not much movement between touches
+                float totalMovement = (saveStartPos - saveCurPos).magnitude / maxDim; // not much movement between touches
                 float dt = Time.time - GalnefenInput.I.lastTapTime; // was recent
-                float dTapPos = (saveCurPos - GalnefenInput.I.lastTapPos).magnitude / minDim; // was close
+                float dTapPos = (saveCurPos - GalnefenInput.I.lastTapPos).magnitude / maxDim; // was close
                 // failure to meet any of these means this is a new tap
                 if (totalMovement < GalnefenInput.TapDist) {
                     var n = GalnefenInput.I.NewTap();
@@ -304,7 +304,7 @@ namespace Galnefen.Touch {
         }
         
         /// <summary>
-        /// dist is displacement as a fraction of the larger screen dimension, and times is that
+        /// dist is displacement as a fraction of the larger screen dimension, and speed is that
         /// distance per second. A flick needs dist of at least 0.02 and a speed of at least 1.739 *
         /// dist + 0.1. Example: 0.1 in 0.2 s gives 0.5 against a required 0.274, which passes. 0.3
         /// in 0.5 s gives 0.6 against a required 0.622, which fails.
@@ -313,15 +313,15 @@ namespace Galnefen.Touch {
             // invalid data
             if (dir.sqrMagnitude == 0) return false;
             
-            float minDim = Mathf.Max(Screen.width, Screen.height);
+            float maxDim = Mathf.Max(Screen.width, Screen.height);
             // flick need velocity and min dist
-            Vector2 dif = (saveCurPos - startPos) / minDim;
+            Vector2 dif = (saveCurPos - startPos) / maxDim;
             float dist = dif.magnitude;
-            float times = dist / lifetime;
-            float minTime = 0.0200f;
+            float speed = dist / lifetime;
+            float minDist = 0.0200f;
             // easier flick threshold gives readied crispness (higher threshold = flick called at start of gesture)
-            float minTimeDistRatio = 1.739f * dist + 0.1f;
-            return (dist >= minTime && times >= minTimeDistRatio);
+            float minSpeed = 1.739f * dist + 0.1f;
+            return (dist >= minDist && speed >= minSpeed);
         }
     }
 }
