@@ -47,8 +47,7 @@ namespace Galnefen
         {
             isActive = true;
             view.Show(header, content, options);
-            int choice = await GetAlertResult();
-            return choice;
+            return await GetAlertResult();
         }
 
         // Show a menu with two choices. Returns true if the player said "yes".

@@ -24,7 +24,7 @@ namespace Galnefen {
             this.hashScale = hashScale;
         }
         public override string ToString() {
-            return string.Format($"({Mathf.RoundToInt(vector.x)}, {Mathf.RoundToInt(vector.y)} / {GetHashCode()})");
+            return $"({Mathf.RoundToInt(vector.x)}, {Mathf.RoundToInt(vector.y)} / {GetHashCode()})";
         }
         /// <summary>
         /// Equality is decided by the cell alone, so two positions that round into the same cell
@@ -41,8 +41,7 @@ namespace Galnefen {
                 return false;
             }
             if (obj is HashVector) {
-                HashVector other = (HashVector)obj;
-                return this == other;
+                return this == (HashVector)obj;
             }
             // A bare Vector2 is snapped with this instance's hashScale, so whether they are equal
             // depends on the scale of the HashVector side.

@@ -50,7 +50,7 @@ namespace Galnefen
         {
             // t is clamped to 0..1, so heights outside the range use the end scales; with the
             // default fields and a shared factor of 1, t 0 gives 0.5 and t 1 gives 1.0.
-            float t = Mathf.Clamp01(VoHelp.Delerp(minHeight, maxHeight, (float)Screen.height));
+            float t = Mathf.Clamp01(VoHelp.Delerp(minHeight, maxHeight, Screen.height));
 
             canvasScaler.scaleFactor = scaleFactor * Mathf.Lerp(minHeightScale, maxHeightScale, t);
         }

@@ -187,7 +187,7 @@ namespace Galnefen {
 				slider.maxValue = options.Length - 1;
 				slider.wholeNumbers = true;
 				slider.value = value;
-				labelField.text = options[((int)value)];
+				labelField.text = options[(int)value];
 				break;
 			}
 
@@ -205,14 +205,12 @@ namespace Galnefen {
 		// CAUTION: This can have imprecise results if passed/interpreted strangely
 		private float GetRoundedFloatValue (int sliderValue) {
 			float intMultiplier = Mathf.Pow(10f, decimalPlaces);
-			float floatValue = ((float) sliderValue) / intMultiplier;
-			return floatValue;
+			return sliderValue / intMultiplier;
 		}
 
 		private int GetSliderIntValue (float floatValue) {
 			float intMultiplier = Mathf.Pow(10f, decimalPlaces);
-			int sliderValue = (int) (floatValue * intMultiplier);
-			return sliderValue;
+			return (int) (floatValue * intMultiplier);
 		}
 
 		private void OnNewSliderValue (float sliderValue) {

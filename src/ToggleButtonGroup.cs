@@ -319,7 +319,7 @@ namespace Galnefen {
 			// Clears the event system's selection only when it is one of this group's toggles, so
 			// selections in other UI are left as they are.
 			if (EventSystem.current != null) {
-				EventSystem system = EventSystem.current.GetComponent<EventSystem>();
+				EventSystem system = EventSystem.current;
 				if (system.currentSelectedGameObject != null) {
 					if (sortedToggles.Contains(system.currentSelectedGameObject.GetComponent<Selectable>() as Toggle)) {
 						system.SetSelectedGameObject(null);
